@@ -178,6 +178,7 @@ public class EventController : MonoBehaviour
 					if (allsee) {
 						TalkEffect (int.Parse (EventData.eventTextJp [nextNum, 1]));
 					}
+					nextNum = 0;
 				}
 			}
 
