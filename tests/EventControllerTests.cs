@@ -139,6 +139,24 @@ public class EventControllerTests
 	}
 
 	[Fact]
+	public void ARowWithColumn3Set1FiresItsEventButShowsNoLine ()
+	{
+		EventData.exEventNum [3, 3] = 1;
+		try {
+			EventController ec = Scene (1);
+			Until (ec, 3);
+			Run (1.0f);
+			Click ();
+			Run (0.5f);
+			Assert.Equal ("ch001(Clone)", Models (ec) [1].name);
+			Assert.Equal ("", ec.text [1].text);
+			Assert.False (ec.textWindow [1].activeSelf);
+		} finally {
+			EventData.exEventNum [3, 3] = 0;
+		}
+	}
+
+	[Fact]
 	public void CutInAndTextSpeedLockInputForTheirTime ()
 	{
 		EventController ec = Scene (4);
