@@ -5,15 +5,18 @@ using UnityEngine;
 
 public static class EventScene
 {
-	static GameObject Make (string name, bool active, float duration = 1.0f, Action onFinished = null)
+	static GameObject Make (string name, bool active)
 	{
 		GameObject obj = new GameObject (name);
 		obj.SetActive (active);
-		if (onFinished != null) {
-			TweenAlpha tween = obj.AddComponent<TweenAlpha> ();
-			tween.duration = duration;
-			tween.onFinished.Add (onFinished);
-		}
+		return obj;
+	}
+
+	static GameObject Tween (GameObject obj, float duration, Action onFinished)
+	{
+		TweenAlpha tween = obj.AddComponent<TweenAlpha> ();
+		tween.duration = duration;
+		tween.onFinished.Add (onFinished);
 		return obj;
 	}
 
@@ -40,10 +43,10 @@ public static class EventScene
 		ec.GrandRendarer = new MeshRenderer[] { Make ("Grand", true).AddComponent<MeshRenderer> () };
 		ec.BGRendarer [0].transform.parent = ec.battleObj.transform;
 		ec.GrandRendarer [0].transform.parent = ec.battleObj.transform;
-		ec.blackFade = Make ("BlackFade", false, 1.0f, () => {});
-		ec.blackFade.GetComponent<TweenAlpha> ().enabled = false;
-		ec.flashEff = Make ("Flash", false, 0.2f, ec.EndFlashEffect);
-		ec.flashSlowEff = Make ("FlashSlow", false, 4.0f, ec.EndFlashSlowEffect);
+		ec.blackFade = Make ("BlackFade", false);
+		ec.blackFade.AddComponent<TweenAlpha> ().enabled = false;
+		ec.flashEff = Tween (Make ("Flash", false), 0.2f, ec.EndFlashEffect);
+		ec.flashSlowEff = Tween (Make ("FlashSlow", false), 4.0f, ec.EndFlashSlowEffect);
 		ec.blackEff = Make ("BlackEff", false);
 		ec.holyLight = Make ("HolyLight", false);
 		ec.socialWindow = Make ("SocialWindow", false);
