@@ -551,6 +551,7 @@ public class EventController : MonoBehaviour
 	/// </summary>
 	public void EndFlashEffect() {
 		if (flashEffReversFlg) {
+			flashEffReversFlg = false;
 			effectFlg = false;
 		} else {
 			flashEffReversFlg = true;
@@ -561,6 +562,7 @@ public class EventController : MonoBehaviour
 	private bool flashSlowEffReversFlg;
 	public void EndFlashSlowEffect() {
 		if (flashSlowEffReversFlg) {
+			flashSlowEffReversFlg = false;
 			effectFlg = false;
 		} else {
 			flashSlowEffReversFlg = true;

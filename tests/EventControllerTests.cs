@@ -231,6 +231,8 @@ public class EventControllerTests
 		Run (1.5f);
 		Assert.Equal (3, Sounds (ec).Count (s => s == "SE_23"));
 		Assert.NotEqual (3, Models (ec) [1].transform.position.x);
+		Run (0.5f);
+		Assert.Equal (0, ec.flashEff.GetComponent<TweenAlpha> ().value);
 	}
 
 	[Fact]
