@@ -131,7 +131,7 @@ public class EventController : MonoBehaviour
 					// TextFinishOnFlg has passed; before that a click just completes the current
 					// text.
 					if (clickFlg) {
-						Clock ();
+						Click ();
 						textFinishFlg = false;
 					} else {
 						text [int.Parse (EventData.eventTextJp [NowNum, 1])].GetComponent<TypewriterEffect> ().Finish ();
@@ -146,7 +146,7 @@ public class EventController : MonoBehaviour
 			// stanbyFlg stays false for the first stanbyTime (1.0 s), letting the fade-in finish
 			// before the first line is shown.
 			if (stanbyFlg) {
-				// nextNum of 0 means no advance is pending; Clock sets it to NowNum + 1 and it is
+				// nextNum of 0 means no advance is pending; Click sets it to NowNum + 1 and it is
 				// cleared after the line is shown.
 				if (nextNum != 0 && !eventEndFlg) {
 					// eventEndTextNum is the first text index of the next mission, so reaching it
@@ -260,7 +260,7 @@ public class EventController : MonoBehaviour
 					break;
 				case 7:
 					//ShowDragon
-					ShowDogon(EventData.exEventNum [i, 2]);
+					ShowDragon(EventData.exEventNum [i, 2]);
 					break;
 				case 8:
 					//HideDragon
@@ -359,7 +359,7 @@ public class EventController : MonoBehaviour
 		Application.LoadLevel ("EndingEvent");
 	}
 
-	private void Clock()
+	private void Click()
 	{
 		if (!eventEndFlg && clickFlg) {
 			nextNum = NowNum + 1;
@@ -403,7 +403,7 @@ public class EventController : MonoBehaviour
 		instanceObj [side].GetComponentInChildren<SkinnedMeshRenderer> ().gameObject.layer = LayerMask.NameToLayer("Player");
 	}
 
-	private void ShowDogon(int side) {
+	private void ShowDragon(int side) {
 		if (instanceObj [side] != null) {
 			Destroy (instanceObj [side]);
 		} 
