@@ -46,7 +46,7 @@ public class EventController : MonoBehaviour
 	public GameObject blackFade;
 	public GameObject SkipButtonObj;
 	public Color[] color;
-	private int tmpSide = -1;
+	private int finishedNum = -1;
 	private bool shakeFlg;
 	private float shakeTime;
 	private float angel;
@@ -384,12 +384,12 @@ public class EventController : MonoBehaviour
 	/// side is 0 for the left slot and 1 for the right; any model already in that slot is destroyed
 	/// first.
 	/// </summary>
-	private void ShowSprite(int exEventNum, int side) {
+	private void ShowSprite(int eventRow, int side) {
 		if (instanceObj [side] != null) {
 			Destroy (instanceObj [side]);
 		} 
 
-		GameObject mesh = (GameObject)Resources.Load ("Event/ch" + UnitData.UnitDatas [EventData.exEventNum [exEventNum, 2], 0].ToString("D3"));
+		GameObject mesh = (GameObject)Resources.Load ("Event/ch" + UnitData.UnitDatas [EventData.exEventNum [eventRow, 2], 0].ToString("D3"));
 		instanceObj[side] = Instantiate(mesh, chara[side].transform.position, chara[side].transform.rotation);
 		if (side == 0) {
 			// Left-side models are mirrored on x so both characters face the centre; the whole
@@ -446,8 +446,8 @@ public class EventController : MonoBehaviour
 		angel += 1;
 		// angel grows by 1 radian per frame, so the cosine gives a jittery left-right offset of up
 		// to 0.1 units.
-		float rad = Mathf.Cos (angel);
-		instanceObj[1].transform.position = new Vector3(instanceObj[1].transform.position.x + rad * -1 * 0.1f, instanceObj[1].transform.position.y
+		float cos = Mathf.Cos (angel);
+		instanceObj[1].transform.position = new Vector3(instanceObj[1].transform.position.x + cos * -1 * 0.1f, instanceObj[1].transform.position.y
 			, instanceObj[1].transform.position.z);
 		if (GlobalParam.storyMissonID == 19 && effectFlg) {
 			instanceObj [1].transform.localScale = new Vector3 (instanceObj [1].transform.localScale.x + 0.02f, instanceObj [1].transform.localScale.y + 0.02f, instanceObj [1].transform.localScale.z);
@@ -506,13 +506,13 @@ public class EventController : MonoBehaviour
 		if (!clickFlg && !textFinishFlg && !eventEndFlg)
 		{
 			CancelInvoke ("TextFinishOnFlgDo");
-			// tmpSide holds the last text index handled, so each line arms the click delay only
-			// once.
-			if (tmpSide != NowNum) {
+			// finishedNum holds the last text index handled, so each line arms the click delay
+			// only once.
+			if (finishedNum != NowNum) {
 				Invoke ("TextFinishOnFlgDo", 0.3f);
 				textFinishFlg = true;
 			} 
-			tmpSide = NowNum;
+			finishedNum = NowNum;
 		}
 	}
 

@@ -41,8 +41,8 @@ public class GetState : MonoBehaviour
 		DateTime dt = DateTime.Parse (getGoldDate); //今日の日付
 		// Backdates the gold timestamp two hours so the first idle-gold collection already has
 		// time accumulated.
-		DateTime yesterday = dt.AddHours (-2);
-		PlayerPrefs.SetString ("GetGoldTime", yesterday.ToString ());
+		DateTime twoHoursAgo = dt.AddHours (-2);
+		PlayerPrefs.SetString ("GetGoldTime", twoHoursAgo.ToString ());
 
 		PlayerPrefs.SetString ("AdButtonTime", dt.ToString ());
 
@@ -282,14 +282,14 @@ public class GetState : MonoBehaviour
 	{
 		int[] getParam = new int[8];
 		//レベルアップに伴う上昇率
-		float a = 0.035f;
+		float levelUpRate = 0.035f;
 		
 		int[] lvUpParam = new int[8];
 		// Growth adds 3.5% of the base per level, truncated, e.g. base 100 at level 10 gives 100 +
 		// (int)35.0 = 135.
-		lvUpParam [0] = (int)UnitData.UnitDatas [unitID, 1] + (int)(UnitData.UnitDatas [unitID, 1] * level * a);//Atk
-		lvUpParam [1] = (int)UnitData.UnitDatas [unitID, 2] + (int)(UnitData.UnitDatas [unitID, 2] * level * a);//Mgk
-		lvUpParam [2] = (int)UnitData.UnitDatas [unitID, 3] + (int)(UnitData.UnitDatas [unitID, 3] * level * a);//HP
+		lvUpParam [0] = (int)UnitData.UnitDatas [unitID, 1] + (int)(UnitData.UnitDatas [unitID, 1] * level * levelUpRate);//Atk
+		lvUpParam [1] = (int)UnitData.UnitDatas [unitID, 2] + (int)(UnitData.UnitDatas [unitID, 2] * level * levelUpRate);//Mgk
+		lvUpParam [2] = (int)UnitData.UnitDatas [unitID, 3] + (int)(UnitData.UnitDatas [unitID, 3] * level * levelUpRate);//HP
 		lvUpParam [3] = (int)UnitData.UnitDatas [unitID, 5];//Def
 		lvUpParam [4] = UnitData.UnitDatas [unitID, 4];//Spd
 		lvUpParam [5] = UnitData.UnitDatas [unitID, 11];//Critical
@@ -369,10 +369,10 @@ public class GetState : MonoBehaviour
 		//ユニットのセットするアイテムIDを変更
 		PlayerPrefs.SetInt ("UnitItem" + unitID + "_" + quiteNum, itemID);
 		//装備するアイテムの所持数減らす
-		int quietNum = PlayerPrefs.GetInt ("HaveItem" + itemID) - 1;
+		int haveNum = PlayerPrefs.GetInt ("HaveItem" + itemID) - 1;
 		// Equipping takes one from the owned count and does not return the item that was in the
 		// slot before.
-		PlayerPrefs.SetInt ("HaveItem" + itemID, quietNum); 
+		PlayerPrefs.SetInt ("HaveItem" + itemID, haveNum); 
 		
 	}
 }
