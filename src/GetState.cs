@@ -162,10 +162,7 @@ public class GetState : MonoBehaviour
 	//アイテム効果量トータルを返す
 	static int GetKoukaNum (int itemID)
 	{
-		int koukaNum = 0;
-		koukaNum = ItemData.ItemDatas [itemID, 5] + ItemData.ItemDatas [itemID, 6] + ItemData.ItemDatas [itemID, 7];
-
-		return koukaNum;
+		return ItemData.ItemDatas [itemID, 5] + ItemData.ItemDatas [itemID, 6] + ItemData.ItemDatas [itemID, 7];
 	}
 
 	//ユニットがセットしているアイテムを配列で返す
@@ -202,9 +199,8 @@ public class GetState : MonoBehaviour
 		if (listNum == 0) {
 					
 			//メインであるプレイヤーユニットを配列にいれる
-			int[] getUnitPeram = new int[8];
 			// The main unit is always listed first and is not counted among the party slots.
-			getUnitPeram = GetUnitStatsu(true, GlobalParam.playerBossUnitID);
+			int[] getUnitPeram = GetUnitStatsu(true, GlobalParam.playerBossUnitID);
 			unitDataList.Add(new UnitDataList(GlobalParam.playerBossUnitID,getUnitPeram[0],getUnitPeram[1],getUnitPeram[2],getUnitPeram[3],getUnitPeram[4],getUnitPeram[5],getUnitPeram[6],PlayerPrefs.GetInt("unitLevel" + GlobalParam.playerBossUnitID),UnitData.UnitDatas[GlobalParam.playerBossUnitID,16]));
 			
 			for (int i = 0; i < member.GetLength (0); i++) {
@@ -235,8 +231,7 @@ public class GetState : MonoBehaviour
 						}
 
 						if (!use ) {//編成に使われていないユニットを追加
-							int[] getUnitPeram = new int[8];
-							getUnitPeram = GetUnitStatsu (true, i);
+							int[] getUnitPeram = GetUnitStatsu (true, i);
 							unitDataList.Add (new UnitDataList (i, getUnitPeram [0], getUnitPeram [1], getUnitPeram [2], getUnitPeram [3], getUnitPeram [4], getUnitPeram [5], getUnitPeram [6], PlayerPrefs.GetInt ("unitLevel" + i),UnitData.UnitDatas[i,16]));
 						}
 					}
@@ -287,10 +282,10 @@ public class GetState : MonoBehaviour
 		int[] lvUpParam = new int[8];
 		// Growth adds 3.5% of the base per level, truncated, e.g. base 100 at level 10 gives 100 +
 		// (int)35.0 = 135.
-		lvUpParam [0] = (int)UnitData.UnitDatas [unitID, 1] + (int)(UnitData.UnitDatas [unitID, 1] * level * levelUpRate);//Atk
-		lvUpParam [1] = (int)UnitData.UnitDatas [unitID, 2] + (int)(UnitData.UnitDatas [unitID, 2] * level * levelUpRate);//Mgk
-		lvUpParam [2] = (int)UnitData.UnitDatas [unitID, 3] + (int)(UnitData.UnitDatas [unitID, 3] * level * levelUpRate);//HP
-		lvUpParam [3] = (int)UnitData.UnitDatas [unitID, 5];//Def
+		lvUpParam [0] = UnitData.UnitDatas [unitID, 1] + (int)(UnitData.UnitDatas [unitID, 1] * level * levelUpRate);//Atk
+		lvUpParam [1] = UnitData.UnitDatas [unitID, 2] + (int)(UnitData.UnitDatas [unitID, 2] * level * levelUpRate);//Mgk
+		lvUpParam [2] = UnitData.UnitDatas [unitID, 3] + (int)(UnitData.UnitDatas [unitID, 3] * level * levelUpRate);//HP
+		lvUpParam [3] = UnitData.UnitDatas [unitID, 5];//Def
 		lvUpParam [4] = UnitData.UnitDatas [unitID, 4];//Spd
 		lvUpParam [5] = UnitData.UnitDatas [unitID, 11];//Critical
 		lvUpParam [6] = UnitData.UnitDatas [unitID, 6];//命中率
